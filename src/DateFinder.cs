@@ -44,6 +44,7 @@ namespace DateExtractor
         public void LoadText(string text)
         {
             this.originalText = text;
+            this.text = text;
         }
 
         internal void Reset()
@@ -121,8 +122,8 @@ namespace DateExtractor
 
             var cluster = new KMeansClusterAlgorithm<Word>(calculator);
 
-            // Only date-like words become observations. If none exist, Execute indexes an empty
-            // list.
+            // Only date-like words become observations. If none exist, GetK gives 0 and Execute
+            // makes no cluster.
             foreach (var w in parsedWords.Where(w => w.DateWordType != DateWordType.None))
                 cluster.AddObservation(w);
 
@@ -140,6 +141,13 @@ namespace DateExtractor
                 result.AddCandidate(temp_cluster.Observations.Select(o => o.Data).ToList());
             }
 
+        }
+
+        private void SearchRegex(SearchResult result)
+        {
+            // Each token that matches the date pattern gives one candidate of the words parsed from it.
+            foreach (var group in parsedWords.Where(w => Word.simpleDateRegex.IsMatch(w.Text)).GroupBy(w => w.Position))
+                result.AddCandidate(group.ToList());
         }
 
         private static double Percentile(int n, ObservationCollection<Word> list)
@@ -178,10 +186,8 @@ namespace DateExtractor
 
             
             double IQR = quart_3 - quart_1;
-            // The fences are centred on the median, not on the quartiles. Example: Q1 10, Q2 12,
-            // Q3 14 keeps positions from 6 to 18.
-            maxValue = quart_2 + 1.5 * IQR;
-            minValue = quart_2 - 1.5 * IQR;
+            maxValue = quart_3 + 1.5 * IQR;
+            minValue = quart_1 - 1.5 * IQR;
 
             cluster.Observations.RemoveAll(o => o.Data.Position < minValue || o.Data.Position > maxValue);
 

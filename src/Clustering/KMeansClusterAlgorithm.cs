@@ -1,159 +1,158 @@
-using DateExtractor.ExtensionMethods;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using DateExtractor.ExtensionMethods;
+using DateExtractor.Interfaces;
 
 namespace DateExtractor.Clustering
 {
-    internal class KMeansClusterAlgorithm<T>
-    {
-        int k = 1;
-        List<Observation<T>> observations = new List<Observation<T>>();
-        List<Cluster<T>> clusters = new List<Cluster<T>>();
-        ISimilarityMeasure<T> calculator;
+	internal class KMeansClusterAlgorithm<T> where T: class, ICloneable
+	{
+		private IKMeansClusterCalculator<T> calculationProvider;
 
-        public List<Cluster<T>> Clusters => clusters;
+		private List<Cluster<T>> clusters;
+		public List<Cluster<T>> Clusters
+		{
+			get
+			{
+				return clusters;
+			}
+		}
 
-        public KMeansClusterAlgorithm(ISimilarityMeasure<T> calculator)
-        {
-            this.calculator = calculator;
-        }
+		private ObservationCollection<T> observations = new ObservationCollection<T>();
 
-        public void AddObservation(T item)
-        {
-            observations.Add(new Observation<T>(item));
-        }
+		/// <summary>
+		/// Initializes a new instance of the <see cref="KMeansClusterAlgorithm`1" /> class.
+		/// </summary>
+		/// <param name="calculationProvider">Calculation provider.</param>
+		public KMeansClusterAlgorithm (IKMeansClusterCalculator<T> calculationProvider)
+		{
+			if(calculationProvider == null)
+			{
+				throw new ArgumentNullException("calculationProvider");
+			}
+			this.calculationProvider = calculationProvider;
+		}
 
-        private void CreateClusters()
-        {
-            
-            clusters = new List<Cluster<T>>();
+		/// <summary>
+		/// Adds the observation.
+		/// </summary>
+		/// <param name="data">Observation data.</param>
+		public void AddObservation (T data)
+		{
+			if(this.clusters != null)
+			{
+				throw new InvalidOperationException("A calculation has been performed, call Reset() before adding more observations.");
+			}
 
-            for (int i = 0; i < k; i++)
-            {
-                Cluster<T> temp = new Cluster<T>();
-                // Seeds are spread evenly through the observation list; with k at 1 the only seed
-                // is observation 0. An empty list throws here, because index 0 does not exist.
-                temp.Observations.Add(observations[i * (observations.Count / k)]);
-                clusters.Add(temp);
-            }
-        }
+			if(data == null)
+			{
+				throw new ArgumentNullException("data");
+			}
+			
+			this.observations.Add(new Observation<T>(data));
+		}
 
-        private void UpdateClusters()
-        {
-            
-            // The exclusive distance is reset on every pass but never read or assigned again in
-            // this method.
-            observations.ForEach(o => o.DistanceFromExclusiveNearestCluster = double.MaxValue);
+		/// <summary>
+		/// Clears all clustering data allowing new data to be added.
+		/// </summary>
+		public void Reset ()
+		{
+			this.clusters = null;
+		}
 
-            clusters.ForEach(c => c.RecalculateAverage());
+		public void Execute ()
+		{
+			// Zero or less leaves Clusters as an empty list rather than null, so a later
+			// AddObservation still throws.
+			int k = calculationProvider.GetK(observations);
 
-            // Averages are recalculated from the previous assignment before the members are
-            // cleared, so each pass measures against last pass's centres.
-            clusters.ForEach(c => c.Observations.Clear());
+			clusters = new List<Cluster<T>>();
 
-            observations.ForEach(o =>
-            {
-                Cluster<T> temp = null;
-                double checkUnique = double.MaxValue;
-                bool unique = false;
-                clusters.ForEach(c =>
-                {
-                    double distance = calculator.Calculate(o.Data, c.Average);
-                    // The nearest distance is not reset inside this method, so an observation only
-                    // moves when a centre comes strictly closer than any earlier pass. Otherwise
-                    // it stays unassigned for this pass.
-                    if (distance < o.DistanceFromNearestCluster)
-                    {
-                        temp = c;
-                        unique = distance < checkUnique;
-                        o.DistanceFromNearestCluster = distance
-                            ;
-                    }
-                    
-                });
-                
-                if (temp != null)
-                    temp.Observations.Add(o);
+			// If no K provided, no data is clustered
+			if(k <= 0)
+			{
+				return;
+			}
 
+			// Create k clusters, passing each a reference to the IKMeansClusterCalculator
+			// implementation to perform calculations.
+			for(int i = 0; i < k; i++)
+			{
+				clusters.Add(new Cluster<T>(calculationProvider));
+			}
 
-            });
-        }
+			// Assign observations in some arbitrary way
+			for(int i = 0; i < k; i++)
+			{
+				var currentCluster = clusters[i];
+				var initialClusterMemberObservations = calculationProvider.GetInitialClusterMembers(observations, i, k);
+				currentCluster.LoadObservations(initialClusterMemberObservations);
+			}
 
-        
-        public void Execute()
-        {
-            double distanceTolerance = 10;
-            while (true)
-            {
-                CreateClusters();
+			// Guards against a calculator whose initial split leaves some observation out, which
+			// would leave it with no cluster.
+			observations.ForEach(o => {
+				if(o.Cluster == null)
+				{
+					throw new InvalidOperationException("One or more observations are not assigned to an initial cluster.");
+				}
+			});
 
-                // Continuous Convergence 
-                XYPoint? temp = null;
+			// Copy list to avoid updates to clusters.
+			var clustersToUpdate = new List<Cluster<T>>(clusters);
 
+			// Iterate while we have modified clusters
+			do
+			{
+				// Calculate centroids
+				clustersToUpdate.ForEach(c => c.CalculateCentroid());
 
-                while (true)
-                {
-                    UpdateClusters();
+				// Examine all observations for a better cluster
+				foreach(var observation in observations)
+				{
+					// Get the observation's current cluster
+					var oldCluster = observation.Cluster;
+					// Stays null only when every distance is double.MaxValue, such as when all
+					// centroids are null; the observation then keeps its cluster.
+					Cluster<T> bestCluster = null;
+					var distanceToBestCluster = double.MaxValue;
 
-                    XYPoint ttemp = new XYPoint(0, 0);
+					// Find the cluster with the shortest distance to this observation
+					foreach(var cluster in clusters)
+					{
+						double distance = calculationProvider.CalculateDistance(cluster.Centroid, observation);
+						// Strict less-than means on a tie the earlier cluster in the list wins,
+						// which keeps the assignment stable.
+						if(distance < distanceToBestCluster)
+						{
+							distanceToBestCluster = distance;
+							bestCluster = cluster;
+						}
+					}
 
-                    clusters.ForEach(c =>
-                    {
-                        ttemp.x += c.Average.x;
-                        ttemp.y += c.Average.y;
-                    });
+					// Check if the observation can reside in a better cluster
+					if(bestCluster != null && bestCluster != oldCluster)
+					{
+						// Reassign
+						bestCluster.AddObservation(observation);
+					}
+				}
 
-                    // Convergence is measured on the sum of all centre coordinates. The loop stops
-                    // once that sum moves no more than 10 units between passes.
-                    if (temp == null || DistanceCalculator(temp.Value, ttemp) > distanceTolerance)
-                    {
-                        temp = ttemp;
-                    }
-                    else
-                    {
-                        break;
-                    }
-                }
+				// Update clustersToUpdate with the clusters which had observations
+				// reassigned.  If not more clusters are modified, the loop will terminate.
+				clustersToUpdate = GetModifiedClusters();
+			}
+			while(clustersToUpdate.Count > 0);
 
-                // Check to see if two nodes are colected. If they are
-                // adjust the distance calculator and try again.
+		}
 
-                var cluster = clusters.Where(c => c.Observations.Count >= 2).FirstOrDefault();
-                // Clusters with fewer than two members are discarded, so Clusters only ever holds
-                // groups of two or more observations.
-                clusters.RemoveAll(c => c.Observations.Count < 2);
-                if (cluster == null)
-                {
-                    return;
-                }
-                else
-                {
-                    // Starting from k of 1, any surviving cluster drops k to 0 and ends the loop,
-                    // so at most one round of clustering runs.
-                    k--;
-                    if (k < 1)
-                        break;
-                    Clear();
-                }
+		private List<Cluster<T>> GetModifiedClusters()
+		{
+			// Stops once a full pass moves nothing; only clusters that gained or lost members get
+			// their centroid recalculated.
+			return clusters.Where(c => c.IsModified).ToList();
+		}
 
-            }
-
-        }
-
-        private double DistanceCalculator(XYPoint p_1, XYPoint p_2)
-        {
-            return Math.Sqrt(Math.Pow(p_1.x - p_2.x, 2) + Math.Pow(p_1.y - p_2.y, 2));
-        }
-
-        private void Clear()
-        {
-            clusters.Clear();
-            // Distances go back to double.MaxValue so the next round starts from scratch.
-            observations.ForEach(o => { o.DistanceFromNearestCluster = double.MaxValue; o.DistanceFromExclusiveNearestCluster = double.MaxValue; });
-        }
-    }
-
-
-
+	}
 }

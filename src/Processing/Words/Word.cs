@@ -93,10 +93,9 @@ namespace DateExtractor.Processing.Words
 		public static Regex simpleDateRegex = new Regex(@"(?<month>0?[1-9]|1[012])[-\/.](?<day>0?[1-9]|[12][0-9]|3[01])([-\/.](?<year>\d{2,4}))?$");
 		private static string[] amPm = new string[] { "am", "pm" };
 		/// <summary>
-		/// Anchored at the start only, so "21st," still matches; "nd" is not a listed suffix, so
-		/// "2nd" and "22nd" do not match.
+		/// Anchored at the start only, so "21st," still matches.
 		/// </summary>
-		private static Regex numericRegex = new Regex(@"^([1-9]|[1-3][0-9])(th|rd|st)");
+		private static Regex numericRegex = new Regex(@"^([1-9]|[1-3][0-9])(th|rd|st|nd)");
 		
 		static Word()
 		{
