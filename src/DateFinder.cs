@@ -200,6 +200,7 @@ namespace DateExtractor
 
         public DateTime Execute()
         {
+            topHits.Clear();
 
             List<SearchConfiguration> configs = new List<SearchConfiguration>();
 

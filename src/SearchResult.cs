@@ -63,10 +63,11 @@ namespace DateExtractor
             // Adding a candidate clears the winner, so CalculateScore must run again before
             // PrimeCandidate or GetWinner is read.
             primeCandidate = null;
+            // FindDate drops pseudo words from the list, so it runs before Words sets the Breadth.
             allCandidates.Add(new Candidate()
             {
-                Words = words,
-                ConvertedDate = FindDate(words)
+                ConvertedDate = FindDate(words),
+                Words = words
             });
         }
 

@@ -40,6 +40,18 @@ namespace DateExtractor.Tests
         }
 
         [Fact]
+        public void CandidateBreadthLeavesOutDroppedPseudoWords()
+        {
+            var words = Word.Parse(Word.Parse(null, "next", 0)[0], "friday", 1).Concat(Word.Parse(null, "8", 2)).ToList();
+            var result = new SearchResult(new SearchConfiguration(), DateTime.Today.Year);
+
+            result.AddCandidate(words);
+
+            // Weekday 1, pseudo month 1 and the Maybe day 8 0.5; the pseudo day and year are dropped.
+            Assert.Equal(2.5, result.AllCandidates.Single().Breadth);
+        }
+
+        [Fact]
         public void TopHitsHoldEachDateBestFirst()
         {
             var finder = Load(string.Format("Meet on March 5th {0} or else April 9th {0} please", NextYear));

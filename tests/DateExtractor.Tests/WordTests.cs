@@ -17,6 +17,7 @@ namespace DateExtractor.Tests
         [InlineData(null, "45", DateWordType.None, null, DateWordConfidence.None)]
         [InlineData(null, "10:30", DateWordType.Time, null, DateWordConfidence.Definite)]
         [InlineData(null, "PM", DateWordType.TimeAmPm, null, DateWordConfidence.Maybe)]
+        [InlineData(null, "25/12/2027", DateWordType.None, null, DateWordConfidence.None)]
         public void ParseTypesOneToken(string preceding, string text, DateWordType type, int? value, DateWordConfidence confidence)
         {
             var before = preceding == null ? null : Word.Parse(null, preceding, 0)[0];

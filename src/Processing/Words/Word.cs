@@ -88,9 +88,9 @@ namespace DateExtractor.Processing.Words
 		public static Regex timeRegex = new Regex(@"(?<hour>\d{1,2}):(?<minute>\d{2})");
 		/// <summary>
 		/// Month comes first, so "3/4/15" reads as March 4th, 2015; only the end is anchored, so
-		/// leading text is allowed.
+		/// leading text is allowed, but not a digit, so "25/12/2027" is no date.
 		/// </summary>
-		public static Regex simpleDateRegex = new Regex(@"(?<month>0?[1-9]|1[012])[-\/.](?<day>0?[1-9]|[12][0-9]|3[01])([-\/.](?<year>\d{2,4}))?$");
+		public static Regex simpleDateRegex = new Regex(@"(?<!\d)(?<month>0?[1-9]|1[012])[-\/.](?<day>0?[1-9]|[12][0-9]|3[01])([-\/.](?<year>\d{2,4}))?$");
 		private static string[] amPm = new string[] { "am", "pm" };
 		/// <summary>
 		/// Anchored at the start only, so "21st," still matches.
