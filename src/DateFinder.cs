@@ -181,7 +181,6 @@ namespace DateExtractor
             cluster.Observations.Sort((a,b) => a.Data.Position.CompareTo(b.Data.Position));
 
             double quart_1 = Percentile(25, cluster.Observations);
-            double quart_2 = Percentile(50, cluster.Observations);
             double quart_3 = Percentile(75, cluster.Observations);
 
             
@@ -229,8 +228,6 @@ namespace DateExtractor
             {
                 var result = FindDate(config);
                 result.CalculateScore();
-                // The getter is read only for its side effects on the result.
-                _ = result.PrimeCandidate;
                 results.Add(result);
             }
 

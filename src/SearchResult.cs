@@ -31,8 +31,6 @@ namespace DateExtractor
 
         public double CalculateScore()
         {
-            var resultsByScore = allCandidates.OrderByDescending(c => c.Score).ToList();
-
             // Only a positive score can win; if every candidate scores zero or less,
             // PrimeCandidate stays null and the method returns double.MinValue.
             primeCandidate = allCandidates.OrderByDescending(c => c.Score).Where(c => c.Score > 0).FirstOrDefault();
