@@ -155,16 +155,16 @@ namespace DateExtractor
             // Worked example: for the 25th percentile of 8 items, 0.25*8-1 = 1, which is a whole
             // number, so the result averages items 1 and 2. For 5 items, 0.25*5-1 = 0.25, which
             // rounds up to item 1.
-            double temp = ((double)n / (double)100) * (double)list.Count - 1d;
+            double rank = n / 100d * list.Count - 1d;
             
-            if (temp % 1 == 0)
+            if (rank % 1 == 0)
             {
-                int j = System.Convert.ToInt32(temp);
+                int j = System.Convert.ToInt32(rank);
                 return (list[j].Data.Position + list[j+1].Data.Position) / 2;
             }
             else
             {
-                return list[System.Convert.ToInt32(Math.Ceiling(temp))].Data.Position;
+                return list[System.Convert.ToInt32(Math.Ceiling(rank))].Data.Position;
             }
         }
 
