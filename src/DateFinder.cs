@@ -120,25 +120,25 @@ namespace DateExtractor
             var calculator = new WordsClusteringCalculator(result.SearchConfiguration.ClusteringWordType);
             
 
-            var cluster = new KMeansClusterAlgorithm<Word>(calculator);
+            var algorithm = new KMeansClusterAlgorithm<Word>(calculator);
 
             // Only date-like words become observations. If none exist, GetK gives 0 and Execute
             // makes no cluster.
             foreach (var w in parsedWords.Where(w => w.DateWordType != DateWordType.None))
-                cluster.AddObservation(w);
+                algorithm.AddObservation(w);
 
-            cluster.Execute();
+            algorithm.Execute();
 
             var foundClusters = new List<Cluster<Word>>();
             // Clones are taken so outlier removal does not alter the algorithm's own clusters.
-            cluster.Clusters.ForEach(c => foundClusters.Add(c.Clone()));
+            algorithm.Clusters.ForEach(c => foundClusters.Add(c.Clone()));
 
 
-            foreach (var temp_cluster in foundClusters)
+            foreach (var foundCluster in foundClusters)
             { 
-                RemoveOutliers(temp_cluster);
+                RemoveOutliers(foundCluster);
 
-                result.AddCandidate(temp_cluster.Observations.Select(o => o.Data).ToList());
+                result.AddCandidate(foundCluster.Observations.Select(o => o.Data).ToList());
             }
 
         }
